@@ -34,8 +34,8 @@ namespace Test.AdoxcWCF
             string table = data.ResultValue;
 
 
-            // A null Error would throw here, so the service must send an empty string on success.
-            if (data.Error.Length > 0)
+            // An empty or null Error means success.
+            if (!string.IsNullOrEmpty(data.Error))
             {
                 throw new Exception(data.Error);
             }

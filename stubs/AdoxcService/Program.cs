@@ -64,7 +64,8 @@ namespace AdoxcService
                             dataSet.Load(reader, LoadOption.OverwriteChanges, request.TableNames);
                             result = dataSet;
                         }
-                        return new AdoxcResponse { Error = "", ResultValue = JsonConvert.SerializeObject(result) };
+                        // Success sends a null Error, which the clients take as no error.
+                        return new AdoxcResponse { Error = null, ResultValue = JsonConvert.SerializeObject(result) };
                     }
                 }
             }
