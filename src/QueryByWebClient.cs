@@ -21,10 +21,10 @@ namespace Test.AdoxcWCF
             f_WebClient.Encoding = Encoding.UTF8;
             // Commas and semicolons both separate table names and empty entries are dropped, so
             // "A,;B;" yields two names.
-            AdoxcRequest cardBag = new AdoxcRequest() { FormatSQL = sql, TableNames = tables.Split(new string[] { ",", ";" }, StringSplitOptions.RemoveEmptyEntries) };
+            AdoxcRequest adoxcRequest = new AdoxcRequest() { FormatSQL = sql, TableNames = tables.Split(new string[] { ",", ";" }, StringSplitOptions.RemoveEmptyEntries) };
             DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(AdoxcRequest));
             MemoryStream msObj = new MemoryStream();
-            serializer.WriteObject(msObj, cardBag);
+            serializer.WriteObject(msObj, adoxcRequest);
             string jsonData = Encoding.UTF8.GetString(msObj.ToArray(), 0, (int)msObj.Length);
             string url = string.Format(urlFormat, dataSource);
             var response = f_WebClient.UploadString(url, "POST", jsonData);
