@@ -21,7 +21,6 @@ namespace Test.AdoxcWCF
         //取得CMoney資料（str_SQL：SQL語法）
         internal static async Task<DataTable> GetDataFromJaldeFen(string str_JaldeFenServer, string str_SQL)
         {
-            string formatSQL = str_SQL;
             // The server string is put into the URL as is, so it must hold only host and optional
             // port.
             string apiUrl = $"http://{str_JaldeFenServer}/JaldeFenAdox/AdoxcService.svc//QueryTable";
@@ -30,7 +29,7 @@ namespace Test.AdoxcWCF
             //Client傳Request到Server的DataContract物件
             AdoxcRequest adoxcRequest = new AdoxcRequest
             {
-                FormatSQL = formatSQL
+                FormatSQL = str_SQL
             };
 
             //呼叫RESTful服務

@@ -30,7 +30,6 @@ namespace Test.AdoxcWCF
             var response = f_WebClient.UploadString(url, "POST", jsonData);
 
             AdoxcResponse data = JsonConvert.DeserializeObject<AdoxcResponse>(response);
-            string errmsg = data.Error;
             string table = data.ResultValue;
 
 
